@@ -28,7 +28,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 		ACTIONSTATE m_ActionState = ACTIONSTATE.START;
 		/// <summary>
 		/// Nodes to disconnect once all are done: queued devices that were not already connected
-		/// with error or warning, plus unselected disconnected parents that must be connected on
+		/// (online or parent online), plus unselected offline parents that must be connected on
 		/// the way.
 		/// </summary>
 		List<UpDownNode> mNodesToDisconnect = new List<UpDownNode>();
@@ -151,7 +151,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
                 pn = this.GetImplicitlyConnectedParent(node.Parent);
             }
 
-            if (pn == null && node != null && node.Type == QuaneVelEnumProjectNodeTyp.DEVICE && node.IsImplicitlyConnected)
+            if (pn == null && node != null && node.Type == QuaneVelEnumProjectNodeTyp.DeviceConfigurationNode && node.IsImplicitlyConnected)
             {
                 pn = node;
                 pn.IsImplicitlyConnected = false;
@@ -243,7 +243,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 		protected void TraverseTree(Traversable t)
 		{
 			UpDownNode n = t as UpDownNode;
-            if (n != null && n.Type == QuaneVelEnumProjectNodeTyp.DEVICE && n.Selected)
+            if (n != null && n.Type == QuaneVelEnumProjectNodeTyp.DeviceConfigurationNode && n.Selected)
             {
                 // Remembered before any connect changes the state during the run.
                 n.InitialOnlineState = n.OnlineState;
@@ -276,10 +276,10 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
         {
             this.HandleImplicitlyConnectedParent(n.Parent);
 
-            // A node already connected with error or warning before the run is left connected
+            // A node already connected (online or parent online) before the run is left connected
             // afterwards.
-            if (n.OnlineState != QuaneVelEnumNodeOnlineState.CONNECTED_WITH_ERROR &&
-                n.OnlineState != QuaneVelEnumNodeOnlineState.CONNECTED_WITH_WARNING &&
+            if (n.OnlineState != QuaneVelEnumNodeOnlineState.online &&
+                n.OnlineState != QuaneVelEnumNodeOnlineState.parent_online &&
                 this.mNodesToDisconnect.Contains(n) == false)
             {
                 this.mNodesToDisconnect.Add(n);
@@ -303,7 +303,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
         }
 
         /// <summary>
-        /// Recurses to the root first, then marks each unselected disconnected device on the path
+        /// Recurses to the root first, then marks each unselected offline device on the path
         /// as implicitly connected and queues it for disconnecting.
         /// </summary>
         protected virtual void HandleImplicitlyConnectedParent(UpDownNode node)
@@ -330,13 +330,13 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
                 node != null &&
 
                 //node is a device
-                node.Type == QuaneVelEnumProjectNodeTyp.DEVICE &&
+                node.Type == QuaneVelEnumProjectNodeTyp.DeviceConfigurationNode &&
                     
                 //node is currently not selected
                 !node.Selected &&
 
                 //node is not connected
-                node.OnlineState == QuaneVelEnumNodeOnlineState.DISCONNECTED;
+                node.OnlineState == QuaneVelEnumNodeOnlineState.offline;
         }
 
         /// <summary>
@@ -581,8 +581,8 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
         }
 
 		/// <summary>
-		/// Takes the head of the queue and disconnects it only if it is connected with error or
-		/// warning; otherwise it recurses to the next, so an empty queue or no connected node
+		/// Takes the head of the queue and disconnects it only if it is connected (online or parent
+		/// online); otherwise it recurses to the next, so an empty queue or no connected node
 		/// returns false.
 		/// </summary>
 		private bool DisconnectImplicitlyConnectedNode()
@@ -594,8 +594,8 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 				UpDownNode node = mNodesToDisconnect[0];
 				mNodesToDisconnect.Remove(node);
                 
-				if (node.OnlineState == QuaneVelEnumNodeOnlineState.CONNECTED_WITH_ERROR ||
-					node.OnlineState == QuaneVelEnumNodeOnlineState.CONNECTED_WITH_WARNING)
+				if (node.OnlineState == QuaneVelEnumNodeOnlineState.online ||
+					node.OnlineState == QuaneVelEnumNodeOnlineState.parent_online)
 				{
                     PWDebug.ShowData(null, 2, string.Format("UpDownloadManager: Start DISCONNECTING implicitly connected node id={0}.", node.ID));
 					actionStarted = (m_PWProject.BeginDisconnectNode(

@@ -39,10 +39,10 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 		{
 			get
 			{
-				// A new list per call; an unreachable device is not uploaded and is marked as
+				// A new list per call; a device that can't be connected is not uploaded and is marked as
 				// error.
 				ArrayList l = new ArrayList();
-				l.Add(QuaneVelEnumNodeOnlineState.UNREACHABLE);
+				l.Add(QuaneVelEnumNodeOnlineState.reason_cant_connect_fail_internal);
 				return l;
 			}
 		}
@@ -58,7 +58,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 			{
 				case ACTIONSTATE.START:
 					//Check if node is connected - if not, connect it
-					if (node.OnlineState == QuaneVelEnumNodeOnlineState.DISCONNECTED)
+					if (node.OnlineState == QuaneVelEnumNodeOnlineState.offline)
 					{
 						m_NeedsConnect = true;
 						actionStarted = ConnectNode(node.ID, childs);
