@@ -89,7 +89,9 @@ namespace QuaneVelUpDownload.Tests
                 Assert.Equal("dev", p.Node("A").ProjectData);
                 Assert.Equal(QuaneVelEnumNodeOnlineState.online, p.Node("A").OnlineState);
 
+                manager.ResetNodeStates(manager.RootNode);
                 TestProject.RunAndWait(manager, manager.Functions.ConnectNF);
+                Assert.Equal(NodeState.SUCCESS, StateOf(manager, "A"));
                 Assert.Equal(QuaneVelEnumNodeOnlineState.online, p.Node("A").OnlineState);
             }
         }
