@@ -7,7 +7,6 @@ using System.IO;
 using PWID.Enumerations;
 using PWID.EventArgs;
 using PWID.Interfaces;
-using PWUtil5;
 
 namespace QuaneVelHost
 {
@@ -63,13 +62,6 @@ namespace QuaneVelHost
                 Console.WriteLine("Host message box: " + text);
             }
         }
-
-        private static IAsyncResult Completed(AsyncCallback callback, object state)
-        {
-            AsyncResult<bool> result = new AsyncResult<bool>(callback, state);
-            result.SetAsCompleted(true, true);
-            return result;
-        }
         #endregion
 
         #region IQuaneVelUIKernel Members
@@ -93,7 +85,7 @@ namespace QuaneVelHost
                 mShownWindows.Add(id);
             }
             Console.WriteLine("Host window: {0} {1}", typ, id);
-            return Completed(callback, state);
+            return HostNode.Completed(true, callback, state);
         }
 
         /// <summary>
@@ -125,7 +117,7 @@ namespace QuaneVelHost
         public IAsyncResult BeginAdd(string requestId, IQuaneVelDescriptor source, string description, AsyncCallback callback, object state)
         {
             Console.WriteLine("Host error log: " + description);
-            return Completed(callback, state);
+            return HostNode.Completed(true, callback, state);
         }
         #endregion
 

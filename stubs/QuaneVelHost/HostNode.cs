@@ -105,7 +105,10 @@ namespace QuaneVelHost
             }
         }
 
-        private static IAsyncResult Completed<T>(T result, AsyncCallback callback, object state)
+        /// <summary>
+        /// A call that completed at once with the result.
+        /// </summary>
+        internal static IAsyncResult Completed<T>(T result, AsyncCallback callback, object state)
         {
             AsyncResult<T> asyncResult = new AsyncResult<T>(callback, state);
             asyncResult.SetAsCompleted(result, true);
