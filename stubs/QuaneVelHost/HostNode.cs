@@ -140,7 +140,7 @@ namespace QuaneVelHost
         /// <summary>The node above this one, if any.</summary>
         public ReadOnlyCollection<IQuaneVelProjectNode> Parents
         {
-            get { return new List<IQuaneVelProjectNode>(mParent == null ? new HostNode[0] : new HostNode[] { mParent }).AsReadOnly(); }
+            get { return Array.AsReadOnly(mParent == null ? new IQuaneVelProjectNode[0] : new IQuaneVelProjectNode[] { mParent }); }
         }
 
         /// <summary>The nodes below this one.</summary>
