@@ -54,7 +54,7 @@ namespace QuaneVelHost
         /// <summary>Whether the node is connected.</summary>
         public bool IsConnected
         {
-            get { return mOnlineState == QuaneVelEnumNodeOnlineState.online || mOnlineState == QuaneVelEnumNodeOnlineState.parent_online; }
+            get { return mOnlineState == QuaneVelEnumNodeOnlineState.online; }
         }
 
         /// <summary>The data held in the device.</summary>

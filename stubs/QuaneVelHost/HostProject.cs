@@ -78,15 +78,16 @@ namespace QuaneVelHost
         }
 
         /// <summary>
-        /// Connects the offline devices above the node, then the node; one that can't be reached
-        /// fails and stays offline.
+        /// Connects the devices above the node that are not online, then the node; one that can't
+        /// be reached fails and stays as it was. The offline devices right below a connected one
+        /// become parent online.
         /// </summary>
         private bool Connect(HostNode node)
         {
             List<HostNode> path = new List<HostNode>();
             for (HostNode n = node.Parent; n != null; n = n.Parent)
             {
-                if (n.NodeTyp == QuaneVelEnumProjectNodeTyp.DeviceConfigurationNode && n.OnlineState == QuaneVelEnumNodeOnlineState.offline)
+                if (n.NodeTyp == QuaneVelEnumProjectNodeTyp.DeviceConfigurationNode && n.OnlineState != QuaneVelEnumNodeOnlineState.online)
                 {
                     path.Insert(0, n);
                 }
@@ -99,16 +100,42 @@ namespace QuaneVelHost
                     return Fail(n, "the device can't be reached.");
                 }
                 n.SetOnlineState(QuaneVelEnumNodeOnlineState.online);
+                SetParentOnline(n);
             }
             return true;
         }
 
         /// <summary>
-        /// Takes the node and everything below it offline.
+        /// Marks the offline devices right below the node, through folders, as parent online.
+        /// </summary>
+        private static void SetParentOnline(HostNode node)
+        {
+            foreach (HostNode child in node.Children)
+            {
+                if (child.NodeTyp != QuaneVelEnumProjectNodeTyp.DeviceConfigurationNode)
+                {
+                    SetParentOnline(child);
+                }
+                else if (child.OnlineState == QuaneVelEnumNodeOnlineState.offline)
+                {
+                    child.SetOnlineState(QuaneVelEnumNodeOnlineState.parent_online);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Takes the node and everything below it offline; the node stays parent online when the
+        /// device above it is online.
         /// </summary>
         private bool Disconnect(HostNode node)
         {
-            node.SetOnlineState(QuaneVelEnumNodeOnlineState.offline);
+            HostNode parent = node.Parent;
+            while (parent != null && parent.NodeTyp != QuaneVelEnumProjectNodeTyp.DeviceConfigurationNode)
+            {
+                parent = parent.Parent;
+            }
+            bool parentOnline = parent != null && parent.OnlineState == QuaneVelEnumNodeOnlineState.online;
+            node.SetOnlineState(parentOnline ? QuaneVelEnumNodeOnlineState.parent_online : QuaneVelEnumNodeOnlineState.offline);
             foreach (HostNode child in node.Children)
             {
                 Disconnect(child);

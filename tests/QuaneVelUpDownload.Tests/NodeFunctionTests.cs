@@ -77,6 +77,37 @@ namespace QuaneVelUpDownload.Tests
         }
 
         [Fact]
+        public void DeviceWhoseParentIsOnlineIsConnectedForTheFunction()
+        {
+            using (TestProject p = new TestProject(TestProject.CDEVICES))
+            using (Manager manager = p.NewManager())
+            {
+                TestProject.Select(manager, "GW");
+                TestProject.RunAndWait(manager, manager.Functions.ConnectNF);
+                TestProject.Select(manager, "D1");
+
+                manager.ResetNodeStates(manager.RootNode);
+                TestProject.RunAndWait(manager, manager.Functions.UploadNF);
+                Assert.Equal(NodeState.SUCCESS, StateOf(manager, "D1"));
+                Assert.Equal("dev", p.Node("D1").ProjectData);
+                Assert.Equal(QuaneVelEnumNodeOnlineState.parent_online, p.Node("D1").OnlineState);
+
+                p.Node("D1").ProjectData = "new";
+                manager.ResetNodeStates(manager.RootNode);
+                TestProject.RunAndWait(manager, manager.Functions.DownloadNF);
+                Assert.Equal(NodeState.SUCCESS, StateOf(manager, "D1"));
+                Assert.Equal("new", p.Node("D1").DeviceData);
+                Assert.Equal(QuaneVelEnumNodeOnlineState.parent_online, p.Node("D1").OnlineState);
+
+                manager.ResetNodeStates(manager.RootNode);
+                TestProject.RunAndWait(manager, manager.Functions.ConnectNF);
+                Assert.Equal(NodeState.SUCCESS, StateOf(manager, "D1"));
+                Assert.Equal(QuaneVelEnumNodeOnlineState.online, p.Node("D1").OnlineState);
+                Assert.Equal(QuaneVelEnumNodeOnlineState.online, p.Node("GW").OnlineState);
+            }
+        }
+
+        [Fact]
         public void DeviceConnectedBeforeTheRunStaysConnected()
         {
             using (TestProject p = new TestProject(CONLINEDEVICE))

@@ -23,11 +23,9 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
       get
       {
         ArrayList retVal = new ArrayList();
-        // A node that is already online, or whose parent is online, is treated as forbidden for
-        // connecting.
+        // A node that is already online is treated as forbidden for connecting.
         retVal.Add( QuaneVelEnumNodeOnlineState.reason_cant_connect_fail_internal );
         retVal.Add( QuaneVelEnumNodeOnlineState.online );
-        retVal.Add( QuaneVelEnumNodeOnlineState.parent_online );
 
         return retVal;
       }
@@ -59,8 +57,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
     protected override void Execute( UpDownNode node )
     {
       // A node that is already online is passed over and counted as done, rather than failing.
-      if( node.OnlineState == QuaneVelEnumNodeOnlineState.online ||
-        node.OnlineState == QuaneVelEnumNodeOnlineState.parent_online )
+      if( node.OnlineState == QuaneVelEnumNodeOnlineState.online )
       {
         ProcessNextNode( node, true );
         return;

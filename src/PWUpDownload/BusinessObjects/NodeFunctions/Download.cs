@@ -39,13 +39,14 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
     {
       bool retVal = false;
 
-      // This is a three-step run: START connects an offline node or downloads directly; CONNECT
+      // This is a three-step run: START connects a node that is not online or downloads directly; CONNECT
       // downloads; DOWNLOAD disconnects again only if this run connected the node.
       switch( ActionState )
       {
         case ACTIONSTATE.START:
           {
-            if( node.OnlineState == QuaneVelEnumNodeOnlineState.offline )
+            if( node.OnlineState == QuaneVelEnumNodeOnlineState.offline ||
+              node.OnlineState == QuaneVelEnumNodeOnlineState.parent_online )
             {
               // m_NeedsConnect records that this run opened the connection, so that run
               // disconnects it afterwards and leaves other connections open.

@@ -27,8 +27,8 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 		/// </summary>
 		ACTIONSTATE m_ActionState = ACTIONSTATE.START;
 		/// <summary>
-		/// Nodes to disconnect once all are done: queued devices that were not already connected
-		/// (online or parent online), plus unselected offline parents that must be connected on
+		/// Nodes to disconnect once all are done: queued devices that were neither online nor
+		/// parent online, plus unselected offline parents that must be connected on
 		/// the way.
 		/// </summary>
 		List<UpDownNode> mNodesToDisconnect = new List<UpDownNode>();
@@ -276,8 +276,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
         {
             this.HandleImplicitlyConnectedParent(n.Parent);
 
-            // A node already connected (online or parent online) before the run is left connected
-            // afterwards.
+            // A node online or parent online before the run is left so afterwards.
             if (n.OnlineState != QuaneVelEnumNodeOnlineState.online &&
                 n.OnlineState != QuaneVelEnumNodeOnlineState.parent_online &&
                 this.mNodesToDisconnect.Contains(n) == false)
@@ -581,8 +580,8 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
         }
 
 		/// <summary>
-		/// Takes the head of the queue and disconnects it only if it is connected (online or parent
-		/// online); otherwise it recurses to the next, so an empty queue or no connected node
+		/// Takes the head of the queue and disconnects it only if it is online or parent online;
+		/// otherwise it recurses to the next, so an empty queue or no connected node
 		/// returns false.
 		/// </summary>
 		private bool DisconnectImplicitlyConnectedNode()

@@ -58,7 +58,8 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 			{
 				case ACTIONSTATE.START:
 					//Check if node is connected - if not, connect it
-					if (node.OnlineState == QuaneVelEnumNodeOnlineState.offline)
+					if (node.OnlineState == QuaneVelEnumNodeOnlineState.offline ||
+						node.OnlineState == QuaneVelEnumNodeOnlineState.parent_online)
 					{
 						m_NeedsConnect = true;
 						actionStarted = ConnectNode(node.ID, childs);
