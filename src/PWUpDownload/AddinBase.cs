@@ -526,10 +526,13 @@ namespace PWUpDownload
         {
             try
             {
-                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\QuaneVel\QuaneVel 4.0\");
-                // The lookup uses the same identifier as IQuaneVelDescriptor_id, so both must
-                // change together.
-                string errorBehaviourValue = clsRegistry.GetRegValue(key, "PWADDIN", "{A42BF6D6-B81F-4afc-AA1E-E57B848CBC79}", "ErrorBehaviour", "CONTINUE").ToString();
+                string errorBehaviourValue;
+                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\QuaneVel\QuaneVel 4.0\"))
+                {
+                    // The lookup uses the same identifier as IQuaneVelDescriptor_id, so both must
+                    // change together.
+                    errorBehaviourValue = clsRegistry.GetRegValue(key, "PWADDIN", "{A42BF6D6-B81F-4afc-AA1E-E57B848CBC79}", "ErrorBehaviour", "CONTINUE").ToString();
+                }
                 if (!string.IsNullOrEmpty(errorBehaviourValue))
                 {
                     switch (errorBehaviourValue)

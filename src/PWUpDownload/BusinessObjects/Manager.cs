@@ -550,14 +550,15 @@ namespace PWUpDownload.BusinessObjects
       }
 
       // The same full-tree document is written to every top-level device, so each one can restore
-      // the whole selection on its own. The result of each write is ignored, and true is returned
-      // regardless.
+      // the whole selection on its own; a failed write makes the result false.
+      bool retVal = true;
       foreach( UpDownNode tChild in mRootNode.Childs )
       {
-        tChild.SetPersistentData( GeneratePersistentData() );
+        if( !tChild.SetPersistentData( GeneratePersistentData() ) )
+          retVal = false;
       }
 
-      return true;
+      return retVal;
     }
     #endregion
 
