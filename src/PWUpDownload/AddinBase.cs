@@ -39,10 +39,10 @@ namespace PWUpDownload
         #region Properties
         /// <summary>
         /// Fixed identity under which the host registers this add-in; the registry lookup in
-        /// GetErrorBehaviour uses the same text.
+        /// GetErrorBehaviour uses the same constant.
         /// </summary>
         protected override string IQuaneVelDescriptor_id
-        { get { return "{A42BF6D6-B81F-4afc-AA1E-E57B848CBC79}"; } }
+        { get { return GlobalConstants.CCLASSUUID_AddinBase; } }
 
         protected override QuaneVelEnumObjectTyp IQuaneVelDescriptor_ObjectTyp
         { get { return QuaneVelEnumObjectTyp.Addin; } }
@@ -527,11 +527,10 @@ namespace PWUpDownload
             try
             {
                 string errorBehaviourValue;
-                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\QuaneVel\QuaneVel 4.0\"))
+                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(GlobalConstants.CREG_QUANEVEL))
                 {
-                    // The lookup uses the same identifier as IQuaneVelDescriptor_id, so both must
-                    // change together.
-                    errorBehaviourValue = clsRegistry.GetRegValue(key, "PWADDIN", "{A42BF6D6-B81F-4afc-AA1E-E57B848CBC79}", "ErrorBehaviour", "CONTINUE").ToString();
+                    // The lookup uses the same identifier as IQuaneVelDescriptor_id.
+                    errorBehaviourValue = clsRegistry.GetRegValue(key, GlobalConstants.CPWADDIN, GlobalConstants.CCLASSUUID_AddinBase, "ErrorBehaviour", "CONTINUE").ToString();
                 }
                 if (!string.IsNullOrEmpty(errorBehaviourValue))
                 {

@@ -74,7 +74,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 
     public override string Name
     {
-      get { return "Connect Nodefunction"; }
+      get { return GlobalConstants.CCONNECTFUNCTION; }
     }
   }
 }

@@ -101,7 +101,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 
     public override string Name
     {
-      get { return "Disconnect Nodefunction"; }
+      get { return GlobalConstants.CDISCONNECTFUNCTION; }
     }
   }
 }

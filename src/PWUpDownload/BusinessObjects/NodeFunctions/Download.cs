@@ -120,7 +120,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 
     public override string Name
     {
-      get { return "Download Nodefunction"; }
+      get { return GlobalConstants.CDOWNLOADFUNCTION; }
     }
   }
 }

@@ -27,7 +27,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 
 		override public string Name
 		{
-			get { return "Upload Nodefunction"; }
+			get { return GlobalConstants.CUPLOADFUNCTION; }
 		}
 
 		protected override QuaneVelEnumDeviceUseCase UseCase
