@@ -23,7 +23,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
     {
       base.Abort();
       // The finished event is raised on abort, so listeners waiting for completion are released.
-      RaiseNodeFunctionFinishedEevent();
+      RaiseNodeFunctionFinishedEvent();
     }
   }
 }

@@ -10,8 +10,6 @@ using PWUtil5;
 
 namespace PWUpDownload.BusinessObjects.NodeFunctions
 {
-    using ErrorBehaviourEnumType = PWUpDownload.BusinessObjects.ErrorBehaviourEnum;
-
 	/// <summary>
 	/// Base for node functions: walks the project tree, queues each selected device and runs the
 	/// action on them one at a time, each async callback starting the next step, then disconnects
@@ -247,7 +245,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
             {
                 // Remembered before any connect changes the state during the run.
                 n.InitialOnlineState = n.OnlineState;
-                if (GlobalVariables.ErrorBehaviour == ErrorBehaviourEnumType.CONTINUE)
+                if (GlobalVariables.ErrorBehaviour == ErrorBehaviourEnum.CONTINUE)
                 {
                     // Dialogs are suppressed for the node and all its ancestors, because a connect
                     // or upload on a child can raise messages from parents.
@@ -517,7 +515,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
 
 			if (!mAbort && NodeList.Count > 0) //are there any nodes left?
 			{
-				UpDownNode currentNode = NodeList.ToArray()[0] as UpDownNode;
+				UpDownNode currentNode = NodeList[0] as UpDownNode;
                 m_ActionState = ACTIONSTATE.START;
                 LogStateOfNodeFunction();
                 Execute(currentNode);
@@ -567,11 +565,11 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
         protected void Finish()
         {
             this.EnablePrivateDialogs();
-            this.RaiseNodeFunctionFinishedEevent();
+            this.RaiseNodeFunctionFinishedEvent();
             PWDebug.ShowData(null, 2, "UpDownloadManager: Finished all.");
         }
 
-        protected void RaiseNodeFunctionFinishedEevent()
+        protected void RaiseNodeFunctionFinishedEvent()
         {
             if (NodeFunctionFinishedEvent != null)
             {
@@ -630,7 +628,7 @@ namespace PWUpDownload.BusinessObjects.NodeFunctions
             bool doContinue = true;
             switch (GlobalVariables.ErrorBehaviour)
             {
-                case ErrorBehaviourEnumType.CONTINUE:
+                case ErrorBehaviourEnum.CONTINUE:
                     break;
 
                 default: //Abort
