@@ -19,11 +19,11 @@ namespace PWUpDownload
     public class AddinBase : clsPWBase, IQuaneVelAddinKernel, IQuaneVelDescriptor, IQuaneVelControlInformation
     {
         #region Internal Vars
-        private IQuaneVelSystemInformation m_QuaneVel;
+        private IQuaneVelSystemInformation m_SystemInformation;
         private clsLanguage m_MainLanguage;
         private IQuaneVelProject mPWProject;
 
-        private IQuaneVelUIKernel m_PWPOUiKernel;
+        private IQuaneVelUIKernel m_PWUIKernel;
         private Manager mManager;
         private IQuaneVelErrorHandler mPWErrorHandler;
         private IQuaneVelProjectNode mRootNode;
@@ -211,13 +211,13 @@ namespace PWUpDownload
             Exception ex = null;
             try
             {
-                m_PWPOUiKernel = ptt.Result1;
-                m_PWBO = m_PWPOUiKernel.QuaneVelKernel;
+                m_PWUIKernel = ptt.Result1;
+                m_PWBO = m_PWUIKernel.QuaneVelKernel;
                 mPWProject = m_PWBO.Project;
                 mPWErrorHandler = m_PWBO.ErrorHandler;
-                m_QuaneVel = m_PWPOUiKernel.SystemInformation;
+                m_SystemInformation = m_PWUIKernel.SystemInformation;
                 // English with LCID 1033 is the language used before the host sets one.
-                m_MainLanguage = new clsLanguage(m_QuaneVel, "PWUPDOWNLOADADDINLNG", "PWHLPENG.CHM", "ENG",
+                m_MainLanguage = new clsLanguage(m_SystemInformation, "PWUPDOWNLOADADDINLNG", "PWHLPENG.CHM", "ENG",
                                                  "English", 1033);
                 // Shared copies let other classes reach the language and error handler without a
                 // reference to this add-in.
@@ -324,7 +324,7 @@ namespace PWUpDownload
         }
         #endregion
 
-        #region IQuaneVelUIKernel Members
+        #region IQuaneVelAddinKernel Members
         private void ActionStartApplication(object state)
         {
             PWDebug.TraceIn();
@@ -348,7 +348,7 @@ namespace PWUpDownload
                             // The manager is stored in the field so that Manager returns it while
                             // the dialog is open; the using block disposes it after the dialog
                             // closes, and the field is then cleared.
-                            using (Manager l_m_Mng = mManager = new Manager(m_PWPOUiKernel, mPWProject, mRootNode))
+                            using (mManager = new Manager(m_PWUIKernel, mPWProject, mRootNode))
                             using (MainForm frmMain = new MainForm(mManager, this))
                             {
                                 frmMain.ShowDialog();
@@ -361,7 +361,7 @@ namespace PWUpDownload
                         // A fresh identifier is returned to the host as the result and passed on
                         // to name the popup window.
                         sRet = PWUtil5.clsGuid.GetGuid(false);
-                        m_PWPOUiKernel.BeginShowModalWindow(sRet, (IQuaneVelDescriptor)m_PWPOUiKernel, QuaneVelEnumUserinterfaceType.Popup, "", (EventHandler<PWID.EventArgs.QuaneVelEventWindowArgs>)null, null, null);
+                        m_PWUIKernel.BeginShowModalWindow(sRet, (IQuaneVelDescriptor)m_PWUIKernel, QuaneVelEnumUserinterfaceType.Popup, "", (EventHandler<PWID.EventArgs.QuaneVelEventWindowArgs>)null, null, null);
                         break;
 
                 }
@@ -390,7 +390,7 @@ namespace PWUpDownload
                             (new AsyncResult<string>(callback, state)),
                             "",
                             typ, typinfo),
-                        new WaitCallback(ActionStartApplication), m_PWPOUiKernel.GUIThreadInvoker));
+                        new WaitCallback(ActionStartApplication), m_PWUIKernel.GUIThreadInvoker));
         }
 
         string PWID.Interfaces.IQuaneVelAddinKernel.EndStartApplication(System.IAsyncResult asyncResult)
@@ -426,9 +426,9 @@ namespace PWUpDownload
             {
                 // Project, error handler, manager and root node are kept, as are the shared copies
                 // in GlobalVariables.
-                m_QuaneVel = null;
+                m_SystemInformation = null;
                 m_MainLanguage = null;
-                m_PWPOUiKernel = null;
+                m_PWUIKernel = null;
                 m_PWBO = null;
                 br = true;
             }
