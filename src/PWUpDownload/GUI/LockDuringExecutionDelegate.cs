@@ -1,7 +1,7 @@
 namespace PWUpDownload.GUI
 {
     /// <summary>
-    /// Method of delegate. "General wrapper method to LockDuringExecution() on UpDownForm."
+    /// Delegate for calling LockDuringExecution() on MainForm from another thread.
     /// </summary>
     /// <param name="onOff"></param>
     internal delegate void LockDuringExecutionDelegate(bool onOff);
